@@ -28,7 +28,7 @@ public class UnlockPopup : MonoBehaviour
         // Reward types other than Skin and Environment keep the previous sprite.
         switch (achievementData.rewardType)
         {
-            case Constant.AchievementRewardType.Skin:
+            case Constant.AchievementRewardType.Player:
                 m_Skin.sprite = Resources.Load<Sprite>(("UI/Ball/" + achievementData.itemId));
                 break;
             case Constant.AchievementRewardType.Environment:

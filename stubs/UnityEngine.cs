@@ -278,6 +278,9 @@ namespace UnityEngine
         public static string ActiveScene { get; private set; }
         public static int FrameCount { get; private set; }
 
+        /// <summary>The scene's root objects, assets left out.</summary>
+        public static IEnumerable<GameObject> Roots => s_Objects.Where(g => g.transform.parent == null && !g.m_IsAsset && !g.m_Destroyed).ToArray();
+
         public static void RegisterScene(string name, Action builder) => s_Scenes[name] = builder;
 
         /// <summary>Builds objects as a scene or asset loader does: Awake comes after build returns, never on assets.</summary>

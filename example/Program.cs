@@ -25,7 +25,13 @@ public class Host
         Screen.width = 640;
         Screen.height = 1136;
         Prefabs.Register();
+        MapScenes.RegisterPrefabs();
+        ToolScenes.RegisterPrefabs();
         Engine.RegisterScene("GameMain", GameMainScene.Build);
+        Engine.RegisterScene("Map2", MapScenes.BuildMap2);
+        Engine.RegisterScene("Map", MapScenes.BuildMap);
+        Engine.RegisterScene("PlayerScreenshot", ToolScenes.BuildPlayerScreenshot);
+        Engine.RegisterScene("EnvironmentScreenshot", ToolScenes.BuildEnvironmentScreenshot);
     }
 
     public static void Main(string[] args)

@@ -25,3 +25,16 @@ public static class Fresh
     public static void SetStatic(System.Type type, string field, object value) =>
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
 }
+
+/// <summary>A fresh game in the example host's scene, with a save folder of its own.</summary>
+public static class Scene
+{
+    public static Host Load(string name, string dataDir = null)
+    {
+        Fresh.Reset();
+        dataDir ??= System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Host.Setup(dataDir);
+        Engine.LoadScene(name);
+        return new Host();
+    }
+}

@@ -68,6 +68,7 @@ public class Host
                 break;
             case "click":
                 var target = Find(words[1]);
+                if (!target.activeInHierarchy) throw new InvalidOperationException(words[1] + " is not shown");
                 var button = target.GetComponent<Button>();
                 if (button != null) button.onClick.Invoke();
                 else foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(null));

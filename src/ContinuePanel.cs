@@ -33,10 +33,10 @@ public class ContinuePanel : MonoBehaviour
     public void Show()
     {
         m_Elapsed = 0;
-        m_bShow = false;
+        m_bShow = true;
         m_Progress.fillAmount = 1.0f;
 
-        gameObject.SetActive(false);
+        gameObject.SetActive(true);
     }
 
     public void Hide()

@@ -493,8 +493,23 @@ public class GameLogicSeparated : GameLogicBase
                 });
                 break;
 
-            // No entry action; the flow stays here until some other code changes the state.
             case GameState.RewardAdsContinue:
+                // A declined or failed video returns to Result.
+                DalmevanSauce.ShowRewardedVideo((flg) =>
+                {
+                    if (flg)
+                    {
+                        UserDataUtil.ResetLossesNum();
+                        UserDataUtil.RefreshLastAdsCompletedAt();
+                        // Restores the score kept at Result, undoing the reset applied on death.
+                        UserDataUtil.SetScore(tempScore);
+                        ChangeState(GameState.Continue);
+                    }
+                    else
+                    {
+                        ChangeState(GameState.Result);
+                    }
+                });
                 break;
 
             case GameState.Continue:

@@ -63,6 +63,18 @@ public class GameMain : MonoBehaviour
             DalmevanSauce.ShowGDPRSettings();
         };
 
+        //広告削除
+        purchaseDelegate = gameObject.AddComponent<DalmevanPurchaseDelegate>();
+        purchaseDelegate.onPurchaseComplete = (productId) =>
+        {
+            DalmevanSauce.HideBanner();
+            gameContent.idleUI.Show();
+        };
+        gameContent.idleUI.onClickNoAds = () =>
+        {
+            DalmevanSauce.PurchaseProduct(DalmevanPurchaseDelegate.PRODUCT_ID_OF_NO_ADS);
+        };
+
         //newで更新必要
         gameContent.idleUI.onClickShop = () =>
         {
@@ -315,7 +327,7 @@ public class GameMain : MonoBehaviour
 
     private void AppendDebug()
     {
-
+        gameContent.debugUIOnGame.Setup(gameContent);
     }
 
     private void UpdateDebug()

@@ -61,7 +61,7 @@ public class ResultControl : MonoBehaviour
 		m_TxtFailure.SetActive(false);
 		m_Buttons.SetActive(false);
 		m_ProgressText.text = string.Empty;
-		// Continue only opens if a handler for it has been assigned.
+		// The click is handed on only if a handler for it has been assigned.
 		m_ContinuePanel.onClickContinue = () =>
 		{
 			// 呼び出し元が指定していなければ動かない.
@@ -70,7 +70,7 @@ public class ResultControl : MonoBehaviour
 				return;
 			}
 
-			ChangeState(State.Continue);
+			onClickContinue();
 		};
 	}
 

@@ -87,7 +87,7 @@ public class GameMainTests
     {
         var h = Start();
         h.PassShape();
-        var calls = h.Execute("ball 0 -100 0") + h.Frames(60);
+        var calls = h.Execute("ball 0 -100 0") + h.Frames(250);
 
         Assert.Contains("activity: showInters", calls);
         Assert.Contains("sdk: OnGameFinished(False, 0)", calls);
@@ -131,7 +131,7 @@ public class GameMainTests
         var h = Start();
         for (int round = 1; round <= 3; round++)
         {
-            h.Die();
+            h.DieAndWaitOutContinue();
             var calls = h.Execute("click Canvas/Result/Ui/Buttons/Retry");
             Assert.Equal(round == 3, calls.Contains("sdk: ShowInterstitial"));
             h.Frames();
@@ -147,7 +147,7 @@ public class GameMainTests
     {
         var h = Start();
         UserDataUtil.SetCrystalNum(5);
-        h.Die();
+        h.DieAndWaitOutContinue();
         h.Execute("click Canvas/Result/Ui/Buttons/Retry");
         h.Frames();
         h.Execute("click Canvas/IdleUI/MainPanel/Shop");
@@ -176,7 +176,7 @@ public class GameMainTests
         var h = Start();
         for (int round = 0; round < 3; round++)
         {
-            h.Die();
+            h.DieAndWaitOutContinue();
             h.Execute("click Canvas/Result/Ui/Buttons/Retry");
             h.Frames();
             if (round < 2) h.Execute("click Canvas/Hud/SafeArea/btnStart");
@@ -223,7 +223,10 @@ public class GameMainTests
         h.Execute("click Canvas/IdleUI/Setting");
         Assert.False(Active("Canvas/IdleUI/MainPanel"));
         Assert.True(Active("Canvas/IdleUI/SettingPanel/PrivacyPolicy"));
-        Assert.Contains("sdk: RestorePurchases", h.Execute("click Canvas/IdleUI/SettingPanel/RestorePurchase"));
+        // Show always hides Restore; its wiring still asks the SDK.
+        Assert.False(Active("Canvas/IdleUI/SettingPanel/RestorePurchase"));
+        Host.Find("Canvas/IdleUI/SettingPanel/RestorePurchase").GetComponent<Button>().onClick.Invoke();
+        Assert.Contains("sdk: RestorePurchases", h.Execute("frames 1"));
         Assert.Contains("sdk: ShowGDPRSettings", h.Execute("click Canvas/IdleUI/SettingPanel/PrivacyPolicy"));
         h.Execute("click Canvas/IdleUI/Setting");
         Assert.True(Active("Canvas/IdleUI/MainPanel"));

@@ -59,10 +59,16 @@ public static class Play
         h.Frames(60);
     }
 
-    /// <summary>The ball drops far below the current shape; the result screen follows.</summary>
+    /// <summary>The ball drops far below the current shape; the result screen offers continue for 3 s.</summary>
     public static void Die(this Host h)
     {
         h.Ball(Shape.transform.position + new Vector3(0, -30, 0));
         h.Frames(60);
+    }
+
+    public static void DieAndWaitOutContinue(this Host h)
+    {
+        h.Die();
+        h.Frames(190);
     }
 }

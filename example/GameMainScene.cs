@@ -10,6 +10,8 @@ public static class GameMainScene
 {
     public static void Build()
     {
+        // The scene's lighting settings hold a skybox.
+        RenderSettings.skybox = Resources.Load<Material>("Material/Pattern0/Skybox");
         var content = Obj("GameMain", null, typeof(GameContent)).GetComponent<GameContent>();
         content.gameObject.AddComponent<GameMain>().Set("gameContent", content);
 

@@ -53,6 +53,15 @@ public static class Prefabs
         Renderer("Body", crystal.transform, "Crystal");
         Resources.Register("Crystal/Crystal_diamond", crystal);
 
+        // The skyboxes blend from the theme colour at the bottom to white at the top.
+        for (int i = 0; i <= 30; i++)
+        {
+            var sky = new Material("Skybox");
+            sky.SetColor("_Color1", Constant.GetColor("Pattern" + i));
+            sky.SetColor("_Color2", Color.white);
+            Resources.Register("Material/Pattern" + i + "/Skybox", sky);
+        }
+
         var cell = Ui("AchievementCell", null, typeof(AchievementCell));
         cell.GetComponent<AchievementCell>()
             .Set("m_Bg", Image("Bg", cell.transform))

@@ -50,6 +50,16 @@ public class RuleTests
     }
 
     [Fact]
+    public void ADeathOnEveryThirdLevelAboveThreeAsksTheActivityForAVideo()
+    {
+        var h = Start(SavedAt(6));
+        h.Execute("ball 0 -30 0");
+        var calls = h.Frames(10);
+        Assert.Contains("activity: showVideo", calls);
+        Assert.DoesNotContain("showInters", calls);
+    }
+
+    [Fact]
     public void TheInterstitialIsDueAfterThreeLossesOrThirtySecondsAfterTheLastAd()
     {
         Fresh.Reset();

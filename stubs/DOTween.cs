@@ -28,10 +28,10 @@ namespace DG.Tweening
 {
     using DG.Tweening.Core.Easing;
 
-    public enum Ease { Unset, Linear, OutQuad, OutQuart }
+    public enum Ease { Linear, OutQuad, OutQuart }
     public enum LoopType { Restart, Yoyo }
-    public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathType { CatmullRom }
+    public enum PathMode { Full3D }
 
     public abstract class Tween
     {
@@ -43,8 +43,6 @@ namespace DG.Tweening
         internal Action m_OnComplete;
         internal bool m_Started, m_Done;
         internal UnityEngine.Object m_Target;
-
-        public bool IsActive() => !m_Done;
 
         /// <summary>Moves to the time; true once it reached its end.</summary>
         internal virtual bool Goto(float time)
@@ -75,9 +73,8 @@ namespace DG.Tweening
             m_OnComplete?.Invoke();
         }
 
-        public void Kill(bool complete = false)
+        public void Kill()
         {
-            if (complete) { Complete(); return; }
             m_Done = true;
             DOTween.s_Running.Remove(this);
         }
@@ -227,21 +224,13 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         /// <summary>Moves along a Catmull-Rom curve from the current position through the points.</summary>
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10) =>
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution) =>
             new Tweener(duration, target, () =>
             {
                 var points = new List<Vector3> { target.position };
                 points.AddRange(path.SkipWhile((p, i) => i == 0 && p == target.position));
-                return v => target.position = pathType == PathType.CatmullRom ? CatmullRom(points, v) : Linear(points, v);
+                return v => target.position = CatmullRom(points, v);
             });
-
-        static Vector3 Linear(List<Vector3> p, float v)
-        {
-            if (p.Count == 1) return p[0];
-            float f = v * (p.Count - 1);
-            int i = Math.Min((int)f, p.Count - 2);
-            return Vector3.Lerp(p[i], p[i + 1], f - i);
-        }
 
         static Vector3 CatmullRom(List<Vector3> p, float v)
         {

@@ -23,8 +23,6 @@ public static class DalmevanSauce
     public static bool GdprApplies = true;
     static readonly List<IPurchaseDelegate> s_Delegates = new List<IPurchaseDelegate>();
 
-    public static IReadOnlyList<IPurchaseDelegate> PurchaseDelegates => s_Delegates;
-
     public static bool IsPremium() => false;
 
     /// <summary>Recorded only: no call of the game's makes the stand-in premium.</summary>

@@ -55,8 +55,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
         public void AddPersistentListener(UnityAction call) => AddPersistent(call);
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -69,8 +67,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
         public void AddPersistentListener(UnityAction<T0> call) => AddPersistent(call);
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
@@ -175,7 +171,6 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
-        public RectTransform viewport;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         float m_Vertical;
 
@@ -188,9 +183,8 @@ namespace UnityEngine.UI
                 m_Vertical = value;
                 if (content != null)
                 {
-                    var view = viewport != null ? viewport.sizeDelta.y : Screen.height;
                     var pos = content.anchoredPosition;
-                    pos.y = -Math.Max(0, content.sizeDelta.y - view) * value;
+                    pos.y = -Math.Max(0, content.sizeDelta.y - Screen.height) * value;
                     content.anchoredPosition = pos;
                 }
                 onValueChanged.Invoke(new Vector2(0, value));

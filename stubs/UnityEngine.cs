@@ -79,7 +79,6 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool CompareTag(string t) => tag == t;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -142,7 +141,6 @@ namespace UnityEngine
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
         public bool CompareTag(string t) => m_GameObject.CompareTag(t);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
@@ -173,7 +171,6 @@ namespace UnityEngine
             m_GameObject = old.m_GameObject;
             m_LocalPosition = old.m_LocalPosition;
             m_LocalRotation = old.m_LocalRotation;
-            localScale = old.localScale;
             m_Children.AddRange(old.m_Children);
             foreach (var c in m_Children) c.m_Parent = this;
             m_Parent = old.m_Parent;
@@ -196,7 +193,6 @@ namespace UnityEngine
         public int childCount => m_Children.Count;
         public Transform GetChild(int i) => m_Children[i];
         public IEnumerator GetEnumerator() => m_Children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -204,7 +200,6 @@ namespace UnityEngine
             m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>A path of child names joined by '/'; finds inactive children too.</summary>
         public Transform Find(string path)
@@ -218,10 +213,8 @@ namespace UnityEngine
             return t;
         }
 
-        public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -276,7 +269,6 @@ namespace UnityEngine
         /// <summary>Runs after the Update pass and before LateUpdate; the tweens tick here.</summary>
         public static event Action AfterUpdate;
         public static string ActiveScene { get; private set; }
-        public static int FrameCount { get; private set; }
 
         /// <summary>The scene's root objects, assets left out.</summary>
         public static IEnumerable<GameObject> Roots => s_Objects.Where(g => g.transform.parent == null && !g.m_IsAsset && !g.m_Destroyed).ToArray();
@@ -362,7 +354,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.deltaTime = Time.smoothDeltaTime = deltaTime;
-            Time.time += deltaTime;
             Input.BeginFrame();
             bool any = true;
             while (any)
@@ -384,7 +375,6 @@ namespace UnityEngine
                     if (b.m_Started && b.isActiveAndEnabled) Send(b, "OnPostRender");
             FlushDestroy();
             Input.EndFrame();
-            FrameCount++;
             if (s_PendingScene != null)
             {
                 var scene = s_PendingScene;
@@ -439,8 +429,6 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             RenderSettings.skybox = null;
             AndroidJavaObject.Calls.Clear();
-            Time.time = 0;
-            FrameCount = 0;
         }
 
         // ----- Instantiate -----
@@ -477,7 +465,6 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
             go.tag = src.tag;
-            go.layer = src.layer;
             go.m_ActiveSelf = src.m_ActiveSelf;
             map[src] = go;
             map[src.transform] = go.transform;
@@ -543,10 +530,9 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = 1f / 60f;
         public static float smoothDeltaTime { get; internal set; } = 1f / 60f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float time { get; internal set; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -555,7 +541,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public class Gyroscope
     {
@@ -574,7 +560,6 @@ namespace UnityEngine
         public static Gyroscope gyro { get; private set; } = new Gyroscope();
         public static Vector3 acceleration { get; set; }
         public static int touchCount => s_Touches.Length;
-        public static Touch[] touches => s_Touches.ToArray();
         public static Touch GetTouch(int index) => s_Touches[index];
         public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
 
@@ -609,7 +594,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
@@ -644,7 +628,6 @@ namespace UnityEngine
         /// <summary>Where log lines go while logging is on (the console unless the host sets another).</summary>
         public static Action<string> Output { get; set; } = Console.Error.WriteLine;
         public static void Log(object message) { if (unityLogger.logEnabled) Output?.Invoke(message?.ToString()); }
-        public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) => Log(message);
     }
 
@@ -775,7 +758,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
@@ -822,7 +805,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool receiveShadows = true;
         public Material material { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => m_Materials = new[] { value }; }
-        public Material sharedMaterial { get => material; set => material = value; }
         /// <summary>A copy of the slots: changing its elements does not change the renderer.</summary>
         public Material[] materials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])value.Clone(); }
     }
@@ -832,8 +814,7 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time = 5f;
-        public int ClearCount { get; private set; }
-        public void Clear() => ClearCount++;
+        public void Clear() { }
     }
 
     public class Rigidbody : Component
@@ -935,11 +916,6 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
-        public static void SetInt(string key, int value) => s_Values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => s_Values.TryGetValue(key, out var v) ? (int)v : defaultValue;
-        public static void SetString(string key, string value) => s_Values[key] = value;
-        public static string GetString(string key, string defaultValue = "") => s_Values.TryGetValue(key, out var v) ? (string)v : defaultValue;
-        public static bool HasKey(string key) => s_Values.ContainsKey(key);
         public static void DeleteAll() => s_Values.Clear();
     }
 
@@ -962,7 +938,7 @@ namespace UnityEngine
         public static void FromJsonOverwrite(string json, object obj) => JsonConvert.PopulateObject(json, obj, s_Settings);
     }
 
-    public enum SystemLanguage { Chinese, English, Japanese, Korean, ChineseSimplified, ChineseTraditional, Unknown }
+    public enum SystemLanguage { English, Japanese, Korean, ChineseSimplified, ChineseTraditional }
 
     public class AndroidJavaObject
     {
@@ -992,5 +968,5 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Purchasing
 {
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, UserCancelled, PaymentDeclined, Unknown }
 }

@@ -11,7 +11,6 @@ namespace VLB
         public Color color = Color.white;
         public float fadeEnd = 3f;
         public float spotAngle = 35f;
-        public int UpdateCount { get; private set; }
-        public void UpdateAfterManualPropertyChange() => UpdateCount++;
+        public void UpdateAfterManualPropertyChange() { }
     }
 }

@@ -38,17 +38,18 @@ public static class Play
     }
 
     /// <summary>The ball touches the current shape's goal, falls and lands on the next one (or clears the last).</summary>
-    public static void PassShape(this Host h)
+    public static void PassShape(this Host h) => h.PassShape(() => Shape, () => BuiltStage.DetectedTouchingGoal());
+
+    public static void PassShape(this Host h, Func<StageShape> current, Func<bool> atGoal)
     {
-        var goal = Shape.transform.Find("container/Goal");
+        var goal = current().transform.Find("container/Goal");
         h.Ball(goal.position);
         h.Execute("contact " + Host.PathOf(goal));
         h.Frames();
-        if (BuiltStage.DetectedTouchingGoal()) return;
+        if (atGoal()) return;
         h.Ball(goal.position + new Vector3(0, -12.5f, 2));
         h.Frames();
-        var next = Shape;
-        h.Ball(next.transform.position + new Vector3(0, 0.5f, 0));
+        h.Ball(current().transform.position + new Vector3(0, 0.5f, 0));
         h.Frames();
     }
 

@@ -28,19 +28,8 @@ public class SwitchedOffTests
     static StageShape Current(StageContinuous stage) => stage.GetComponentsInChildren<StageShape>().Single();
 
     /// <summary>Touches the current shape's goal, falls and lands on the next.</summary>
-    static void Pass(Host h)
-    {
-        var stage = Content.stageContinuous;
-        var goal = Current(stage).transform.Find("container/Goal");
-        h.Ball(goal.position);
-        h.Execute("contact " + Host.PathOf(goal));
-        h.Frames();
-        if (stage.DetectedTouchingGoal()) return;
-        h.Ball(goal.position + new Vector3(0, -12.5f, 0));
-        h.Frames();
-        h.Ball(Current(stage).transform.position + new Vector3(0, 0.5f, 0));
-        h.Frames();
-    }
+    static void Pass(Host h) =>
+        h.PassShape(() => Current(Content.stageContinuous), () => Content.stageContinuous.DetectedTouchingGoal());
 
     [Fact]
     public void ContinuousModeChainsLevelsBlendsTheSkySavesNewLevelsAndContinuesAfterDeath()

@@ -25,7 +25,7 @@ public class UnlockPopup : MonoBehaviour
 
         var achievementData = achievementDataNullable.Value;
 
-        // Reward types other than Skin and Environment keep the previous sprite.
+        // Reward types other than Player and Environment keep the previous sprite.
         switch (achievementData.rewardType)
         {
             case Constant.AchievementRewardType.Player:

@@ -295,7 +295,7 @@ namespace UnityEngine
         internal static void RequestScene(string name) => s_PendingScene = name;
 
         /// <summary>Marks a hierarchy as an asset (a prefab): it never wakes, updates or unloads.</summary>
-        public static void MarkAsset(GameObject go)
+        internal static void MarkAsset(GameObject go)
         {
             go.m_IsAsset = true;
             foreach (Transform c in go.transform) MarkAsset(c.gameObject);
@@ -436,7 +436,7 @@ namespace UnityEngine
         internal static T Clone<T>(T original, Transform parent) where T : Object
         {
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo == null) return (T)CloneAsset(original);
+            if (srcGo == null) throw new ArgumentException("Only objects and their components are instantiated here.");
             var map = new Dictionary<Object, Object>();
             s_Loading++;
             GameObject root;
@@ -451,14 +451,6 @@ namespace UnityEngine
             finally { s_Loading--; }
             AwakeTree(root);
             return (T)map[original];
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            foreach (var f in Fields(original.GetType(), typeof(Object))) f.SetValue(copy, f.GetValue(original));
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
@@ -768,10 +760,8 @@ namespace UnityEngine
         public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
-        public static Camera main => Engine_Cameras().FirstOrDefault(c => c.CompareTag("MainCamera") && c.isActiveAndEnabled);
-
-        static IEnumerable<Camera> Engine_Cameras() =>
-            Engine.s_Objects.Where(g => !g.m_Destroyed && !g.m_IsAsset).SelectMany(g => g.GetComponents<Camera>());
+        public static Camera main =>
+            Engine.Roots.SelectMany(g => g.GetComponentsInChildren<Camera>()).FirstOrDefault(c => c.CompareTag("MainCamera") && c.enabled);
 
         /// <summary>Perspective projection with fieldOfView and aspect; z is the depth.</summary>
         public Vector3 WorldToScreenPoint(Vector3 p)

@@ -191,18 +191,13 @@ public static class GameMainScene
             .Set("m_StagePatternList", List("StagePattern", go.transform, patterns))
             .Set("m_LevelList", List("Level", go.transform, new string[0]))
             .Set("m_AbTestList", List("AbTest", go.transform, new[] { "Default", "Map2", "PositiveDeath", "ChangeEveryLevel" }));
-        Button("Close", go.transform, debug.OnClose, "Close");
-        Button("NoAds", go.transform, debug.OnNoAds, "No Ads");
-        Button("AddCrystal", go.transform, debug.OnAddCrystal, "Add Crystal");
-        Button("ToggleUI", go.transform, debug.OnToggleUI, "Toggle UI");
-        Button("Unlock", go.transform, debug.OnUnlock, "Unlock");
-        Button("ResetAll", go.transform, debug.OnResetAll, "Reset All");
-        Button("LevelGo", go.transform, debug.OnLevel, "Level");
-        Button("OldLevel", go.transform, debug.OnOldLevel, "Old Level");
-        Button("ABTestGo", go.transform, debug.OnABTest, "A/B");
-        Button("BallMarker", go.transform, debug.OnBallMarker, "Ball Marker");
-        Button("Reboot", go.transform, debug.OnReboot, "Reboot");
-        Button("Reset", go.transform, debug.Reset, "Reset");
+        var buttons = new (string, UnityEngine.Events.UnityAction)[]
+        {
+            ("Close", debug.OnClose), ("NoAds", debug.OnNoAds), ("AddCrystal", debug.OnAddCrystal), ("ToggleUI", debug.OnToggleUI),
+            ("Unlock", debug.OnUnlock), ("ResetAll", debug.OnResetAll), ("LevelGo", debug.OnLevel), ("OldLevel", debug.OnOldLevel),
+            ("ABTestGo", debug.OnABTest), ("BallMarker", debug.OnBallMarker), ("Reboot", debug.OnReboot), ("Reset", debug.Reset),
+        };
+        foreach (var (name, handler) in buttons) Button(name, go.transform, handler, name);
         return debug;
     }
 

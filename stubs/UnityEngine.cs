@@ -426,7 +426,6 @@ namespace UnityEngine
             AfterUpdate = null;
             Resources.Clear();
             Input.Clear();
-            PlayerPrefs.DeleteAll();
             RenderSettings.skybox = null;
             AndroidJavaObject.Calls.Clear();
         }
@@ -903,10 +902,10 @@ namespace UnityEngine
         void Update() => m_Time += Time.deltaTime;
     }
 
+    /// <summary>The game only clears it, so the in-memory store holds nothing to delete.</summary>
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
-        public static void DeleteAll() => s_Values.Clear();
+        public static void DeleteAll() { }
     }
 
     /// <summary>Public fields only, as the engine's serializer; the work is Newtonsoft.Json's.</summary>

@@ -57,10 +57,11 @@ public class DebugPanelTests
         h.Execute("click " + Panel + "Unlock");
         Assert.All(Constant.GetAchievementDataList(), a => Assert.True(AchievementUtil.IsCleared(a.id)));
 
-        h.Execute("choose " + Panel + "Level 6");
+        h.Execute("choose " + Panel + "Level 10");
         h.Execute("click " + Panel + "LevelGo");
         h.Frames(2);
-        Assert.Equal("7", Text("Canvas/Hud/SafeArea/ProgressGauge/Level"));
+        Assert.Equal("11", Text("Canvas/Hud/SafeArea/ProgressGauge/Level"));
+        Assert.Equal(6, BuiltStage.GetShapeNum());
         Fresh.SetStatic(typeof(UserDataUtil), "isLoaded", false);
         UserDataUtil.ResetAll();
         UserDataUtil.Load();

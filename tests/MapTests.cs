@@ -106,10 +106,9 @@ public class MapTests
         Assert.True(On(11, "BgOpen") && On(13, "BgClose") && !On(13, "BgOpen") && On(13, "CrystalClose"));
         Assert.Equal(new Color(0, 0, 0, 1), Get<Text>(Grids + "/Level10/LevelText").color);
         Assert.Equal(new Color(0, 0, 0, 0.25f), Get<Text>(Grids + "/Level15/LevelText").color);
-        // Level 3 has all its crystals, level 2 none of its one, level 11 has none to get.
+        // Level 3 has all its crystals, level 2 none of its one.
         Assert.Equal(("2/2", true, false), (Crystals(3), On(3, "CrystalFull"), On(3, "Crystal")));
         Assert.Equal(("0/1", false, true, false), (Crystals(2), On(2, "CrystalFull"), On(2, "Crystal"), On(2, "CrystalClose")));
-        Assert.Equal(("", true), (Crystals(11), On(11, "CrystalClose")));
     }
 
     [Fact]

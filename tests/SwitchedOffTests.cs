@@ -11,10 +11,9 @@ public class SwitchedOffTests
     static GameContent Content => Host.Find("GameMain").GetComponent<GameContent>();
 
     /// <summary>GameMain's logic replaced by the continuous one, as the switch would pick it.</summary>
-    static Host Continuous(string dataDir, string levelPath = null, string levelText = null)
+    static Host Continuous(string dataDir)
     {
         var h = Scene.Load("GameMain", dataDir);
-        if (levelPath != null) Resources.Register(levelPath, new TextAsset(levelText));
         h.Frames();
         Content.stageBuilder.DestroyStage(Content.stage.gameObject);
         Content.stage = null;
@@ -63,10 +62,10 @@ public class SwitchedOffTests
     [Fact]
     public void ContinuousModeShowsTheResultAfterTheFinalShape()
     {
-        var h = Continuous(SavedAt(999), "Level3/999", "name rotation crystal\nShape_Straight 0 0\nShape_Curve 0 0\nShape_Steps 0 0\nShape_Straight 0 0\n");
+        var h = Continuous(SavedAt(999));
         h.Execute("click Canvas/Hud/SafeArea/btnStart");
         h.Frames();
-        for (int i = 0; i < 4; i++) Pass(h);
+        for (int i = 0; i < 5; i++) Pass(h);
         h.Frames(60);
 
         Assert.True(Content.stageContinuous.DetectedTouchingGoal());

@@ -264,6 +264,7 @@ public class Map2 : MonoBehaviour
 
     public void OnCloseClick()
     {
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMain");
     }
 
     public void OnPlayClick(int level)

@@ -28,7 +28,7 @@ public class MapTests
     }
 
     [Fact]
-    public void ResultMapButtonOpensMap2WhosePlayStartsTheChosenLevel()
+    public void ResultMapButtonOpensMap2WhoseCloseGoesBackAndWhosePlayStartsTheChosenLevel()
     {
         var host = Scene.Load("GameMain");
         foreach (var c in new[] { "frames 1", "click Canvas/Hud/SafeArea/btnStart", "frames 1", "ball 0 -30 0", "frames 250" }) host.Execute(c);
@@ -43,6 +43,12 @@ public class MapTests
         var markers = Host.Find(Grids).transform.Cast<Transform>().ToList();
         Assert.Equal(Enumerable.Range(1, 12).Select(l => "Level" + l), markers.Select(m => m.name));
         Assert.Equal(new[] { "Level5", "Level10" }, markers.Where(m => m.Find("Crown") != null).Select(m => m.name));
+
+        host.Execute("click Canvas/Close");
+        host.Execute("frames 2");
+        Assert.Equal("12", Get<Text>("Canvas/Hud/SafeArea/ProgressGauge/Level").text);
+        host.Execute("click Canvas/IdleUI/MainPanel/Map");
+        host.Execute("frames 2");
 
         host.Execute("click " + Grids + "/Level5");
         Assert.Equal("5", Get<Text>("Canvas/MapDialog/LevelText").text);

@@ -119,7 +119,7 @@ public class Host
         var matches = new List<GameObject>();
         void Walk(Transform t, int depth)
         {
-            if (t.name != parts[depth]) return;
+            if (!Matches(t, parts[depth])) return;
             if (depth == parts.Length - 1) { matches.Add(t.gameObject); return; }
             foreach (Transform c in t) Walk(c, depth + 1);
         }
@@ -128,7 +128,23 @@ public class Host
             ?? throw new ArgumentException("nothing at " + path);
     }
 
-    public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    /// <summary>A step "NAME#N" takes the N-th of the siblings named NAME.</summary>
+    static bool Matches(Transform t, string part)
+    {
+        var hash = part.LastIndexOf('#');
+        if (hash < 0 || !int.TryParse(part[(hash + 1)..], out var n)) return t.name == part;
+        return t.name == part[..hash] && SameName(t).IndexOf(t) + 1 == n;
+    }
+
+    static List<Transform> SameName(Transform t) =>
+        t.parent == null ? new List<Transform> { t } : t.parent.Cast<Transform>().Where(s => s.name == t.name).ToList();
+
+    public static string PathOf(Transform t)
+    {
+        var same = SameName(t);
+        var step = same.Count > 1 ? t.name + "#" + (same.IndexOf(t) + 1) : t.name;
+        return t.parent == null ? step : PathOf(t.parent) + "/" + step;
+    }
 
     static string V(Vector3 v) => string.Format(Inv, "{0:0.##} {1:0.##} {2:0.##}", v.x, v.y, v.z);
 
@@ -138,6 +154,7 @@ public class Host
         var all = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Component>()).ToList();
         foreach (var t in all.OfType<Text>().Where(t => t.enabled && t.text.Length > 0)) o.AppendLine(PathOf(t.transform) + ": " + t.text);
         foreach (var b in all.OfType<Button>()) o.AppendLine(PathOf(b.transform) + " [button]");
+        foreach (var go in all.OfType<IPointerClickHandler>().Select(c => ((Component)c).gameObject).Distinct()) o.AppendLine(PathOf(go.transform) + " [click]");
         foreach (var c in all.OfType<Collider>().Where(c => c.isTrigger)) o.AppendLine(PathOf(c.transform) + " [trigger] at " + V(c.transform.position));
         var ball = Engine.Roots.FirstOrDefault(g => g.CompareTag("Player"));
         if (ball != null) o.AppendLine("ball at " + V(ball.transform.position));

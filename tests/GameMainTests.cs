@@ -152,17 +152,17 @@ public class GameMainTests
         h.Frames();
         h.Execute("click Canvas/IdleUI/MainPanel/Shop");
 
-        var cells = Host.Find("Canvas/Shop").GetComponentsInChildren<AchievementCell>();
-        Assert.Equal(18, cells.Length);
+        const string Cell = "Canvas/Shop/Scroll/Content/Wrap/AchievementCell(Clone)#";
+        Assert.Equal(18, Host.Find("Canvas/Shop").GetComponentsInChildren<AchievementCell>().Length);
         Assert.Equal("2/18", Text("Canvas/Shop/Progress"));
 
-        cells[1].OnPointerClick(null);
+        h.Execute("click " + Cell + "2");
         Assert.True(Active("Canvas/Shop/Detail"));
         Assert.Equal("玩 3 场游戏", Text("Canvas/Shop/Detail/Description"));
         Assert.Equal("1/3", Text("Canvas/Shop/Detail/Progress"));
         h.Execute("click Canvas/Shop/Detail/OK");
 
-        cells[2].OnPointerClick(null);
+        h.Execute("click " + Cell + "3");
         Assert.Equal(113, UserDataUtil.GetPlayerId());
         h.Execute("click Canvas/Shop/Back");
         h.Frames();

@@ -86,10 +86,11 @@ public class SwitchedOffTests
         Assert.Equal("2/18", Text("Canvas/ShopB/Progress"));
         Assert.False(Host.Find("Canvas/ShopB/TabPlayer/Button").GetComponent<Button>().interactable);
 
-        cells[3].OnPointerClick(null);
+        const string Cell = "Canvas/ShopB/Scroll/Content/PlayerView/AchievementCell(Clone)#";
+        h.Execute("click " + Cell + "4");
         Assert.Equal("玩 15 场游戏", Text("Canvas/ShopB/Detail/Description"));
         h.Execute("click Canvas/ShopB/Detail/OK");
-        cells[2].OnPointerClick(null);
+        h.Execute("click " + Cell + "3");
         Assert.True(cells[2].transform.Find("Check").GetComponent<Image>().enabled);
         Assert.False(cells[0].transform.Find("Check").GetComponent<Image>().enabled);
 

@@ -34,7 +34,7 @@ public class GoalLight : MonoBehaviour
         float prev = 1f;
         lightBeam.coneRadiusStart = 0;
 
-        DOVirtual.Float(1f, 0f, 1.6f, (value) =>
+        tweener = DOVirtual.Float(1f, 0f, 1.6f, (value) =>
         {
             // Each frame applies only the change since the last frame, so over 1.6 s fadeEnd grows
             // by 20 in total, spotAngle by 180 and height by 2.5.

@@ -7,6 +7,7 @@ public class UnlockPopup : MonoBehaviour
     private UnityEngine.UI.Image m_Skin;
 
     private RectTransform m_RectTransform;
+    private Sequence m_Sequence;
     /// <summary>
     /// Hidden position. The popup starts here, slides to destY, stays for 2 seconds, and returns,
     /// for a total of 3 seconds.
@@ -46,7 +47,8 @@ public class UnlockPopup : MonoBehaviour
             destY = ViewHelper.IPHONE_X_TOP_OFFSET_Y;
         }
 
-        var seq = DOTween.Sequence()
+        m_Sequence?.Kill();
+        m_Sequence = DOTween.Sequence()
             .Append(m_RectTransform.DOAnchorPosY(destY, 0.5f))
             .AppendInterval(2)
             .Append(m_RectTransform.DOAnchorPosY(OFFSET_Y, 0.5f));

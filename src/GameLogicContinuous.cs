@@ -212,7 +212,11 @@ public class GameLogicContinuous : GameLogicBase
         AndroidJavaClass jc2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo2 = jc2.GetStatic<AndroidJavaObject>("currentActivity");
 
-        jo2.Call("showInters");
+        // Dead has already asked for it after a death.
+        if (bCleared)
+        {
+          jo2.Call("showInters");
+        }
 
         var achivements = AchievementUtil.UpdateAchievement();
         if (achivements.Count > 0)
@@ -255,6 +259,7 @@ public class GameLogicContinuous : GameLogicBase
             OnRewardedVideoDone(flg);
           } else
           {
+            UserDataUtil.SetScore(tempScore);
             ChangeState(GameState.Result);
           }
         });

@@ -389,9 +389,10 @@ public class GameLogicSeparated : GameLogicBase
                 break;
 
             case GameState.Result:
+                // Same level rule as in Dead, asked here only after a clear; Dead asked after a
+                // death.
+                if (bCleared)
                 {
-                    // Same level rule as in Dead; on a death both calls are made, once entering
-                    // Dead and again here.
                     if (m_Level % 3 == 0 && m_Level > 3)
                     {
                         var up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -507,6 +508,7 @@ public class GameLogicSeparated : GameLogicBase
                     }
                     else
                     {
+                        UserDataUtil.SetScore(tempScore);
                         ChangeState(GameState.Result);
                     }
                 });

@@ -199,7 +199,7 @@ public class GameMain : MonoBehaviour
     {
         string pattern = environmentId == 1 ? StageBuilder.GetMaterialType(gameLogic.GetLevel()) : "Environment" + environmentId;
 
-        gameContent.stage.SetMaterial(pattern);
+        SetDebugStageMaterial(pattern);
         gameContent.hud.SetProgressColor(pattern);
 
         //景色を変える

@@ -135,9 +135,9 @@ public class InputManager : MonoBehaviour
         // One unit of accumulated swipe is 90 degrees, so the 45-degree clamp is hit at 0.5.
         Vector3 eulerRot = new Vector3(m_LastValue.z, m_LastValue.y, -m_LastValue.x) * 90;
 
-        eulerRot.x = Mathf.Clamp(Mathf.DeltaAngle(0, eulerRot.x), -45f, 45f);
+        eulerRot.x = Mathf.Clamp(eulerRot.x, -45f, 45f);
         eulerRot.y = 0;
-        eulerRot.z = Mathf.Clamp(Mathf.DeltaAngle(0, eulerRot.z), -45f, 45f);
+        eulerRot.z = Mathf.Clamp(eulerRot.z, -45f, 45f);
 
         var rot = Quaternion.Euler(eulerRot);
 

@@ -35,6 +35,7 @@ public class SoundManager : MonoBehaviour {
         bgm.clip   = clip;
         bgm.loop   = loop;
         bgm.volume = volume;
+        isFadeout = false;
         bgm.Play();
     }
 

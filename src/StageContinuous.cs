@@ -280,6 +280,7 @@ public class StageContinuous : MonoBehaviour
                     nextShape.transform.position = position;
 
                     currentShape.gameObject.SetActive(false);
+                    Destroy(currentShape.gameObject);
                     nextShape.gameObject.SetActive(true);
                     m_FallToShapeY = nextShape.transform.position.y + ENOUGH_CLOSE_DISTANCE;
 

@@ -379,7 +379,7 @@ public class UserDataUtil : MonoBehaviour
     }
 
     public static bool IsCleared(int level) {
-	    return userData.currentLevel < level;
+	    return level < userData.currentLevel;
     }
 
     public static int GetPlayerId() {

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -80,6 +81,15 @@ public class GameMainTests
         h.Execute("touch ended 700 500");
         h.Frames(5);
         Assert.Equal(tilt, Mathf.DeltaAngle(0, shape.eulerAngles.z), 3);
+
+        // Swiping on past half a turn keeps the shape at the cap.
+        h.Execute("touch began 700 500");
+        for (int x = 800; x <= 2000; x += 100)
+        {
+            h.Execute($"touch moved {x} 500");
+            h.Frames();
+        }
+        Assert.InRange(Mathf.DeltaAngle(0, shape.eulerAngles.z), -45f - 10.8f, -45f + 10.8f);
     }
 
     [Fact]
@@ -89,7 +99,7 @@ public class GameMainTests
         h.PassShape();
         var calls = h.Execute("ball 0 -100 0") + h.Frames(250);
 
-        Assert.Contains("activity: showInters", calls);
+        Assert.Single(Regex.Matches(calls, "activity: showInters"));
         Assert.Contains("sdk: OnGameFinished(False, 0)", calls);
         Assert.True(Active("Canvas/Result/Ui/Buttons/Retry"));
         Assert.False(Active("Canvas/Result/Ui/Buttons/Next"));
@@ -212,6 +222,7 @@ public class GameMainTests
         Assert.Equal("1", Text("Canvas/Hud/SafeArea/Crystal/Text"));
         Assert.Equal("Player111", Host.Ball().GetComponent<MeshRenderer>().material.name);
         Assert.True(AchievementUtil.IsCleared(21));
+        Assert.True(UserDataUtil.IsCleared(1) && !UserDataUtil.IsCleared(2));
         Assert.Equal(new[] { 1 }, UserDataUtil.GetUserLevelData(1).gotCrystals);
     }
 

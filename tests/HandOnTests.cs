@@ -34,6 +34,7 @@ public class HandOnTests
         h.Execute("click Canvas/Result/Continue/ContinueButton");
         h.Frames();
         Assert.True(Active("Canvas/Result"));
+        Assert.Equal("1", Text("Canvas/Result/Ui/Score"));
         Assert.Equal(0, UserDataUtil.GetScore());
     }
 

@@ -100,6 +100,12 @@ public class LibraryTests
         Assert.True(sound.IsPlayingSameAudioClip(tune));
         for (int i = 0; i < 30; i++) Engine.Frame();
         Assert.False(sound.IsPlayingSameAudioClip(tune));
+        sound.PlayBgm(tune, true);
+        sound.StopBgmWithFadeout();
+        Engine.Frame();
+        sound.PlayBgm(other, true);
+        for (int i = 0; i < 130; i++) Engine.Frame();
+        Assert.True(sound.IsPlayingSameAudioClip(other));
 
         foreach (var type in System.Enum.GetValues<HapticManager.Type>()) HapticManager.Play(type);
     }

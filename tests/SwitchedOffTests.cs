@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using VLB;
@@ -44,6 +45,7 @@ public class SwitchedOffTests
         Assert.Equal(2, Content.stageContinuous.GetCurrentIndex());
         Pass(h);
         Assert.Equal(0, Content.stageContinuous.GetCurrentIndex());
+        Assert.Equal(2, Content.stageContinuous.GetComponentsInChildren<StageShape>(true).Length);
         Assert.Equal("2", Text("Canvas/Hud/SafeArea/ProgressGauge/Level"));
         Assert.Equal(2, UserDataUtil.GetCurrentLevel());
         h.Frames(30);
@@ -51,12 +53,21 @@ public class SwitchedOffTests
 
         Pass(h);
         h.Ball(Current(Content.stageContinuous).transform.position + new Vector3(0, -30, 0));
+        Assert.Single(Regex.Matches(h.Frames(60), "activity: showInters"));
+        Assert.Equal("4", Text("Canvas/Result/Ui/Score"));
+        DalmevanSauce.RewardedVideoWatched = false;
+        h.Execute("click Canvas/Result/Continue/ContinueButton");
         h.Frames(60);
         Assert.Equal("4", Text("Canvas/Result/Ui/Score"));
+        DalmevanSauce.RewardedVideoWatched = true;
         h.Execute("click Canvas/Result/Continue/ContinueButton");
         h.Frames();
         Assert.Equal(1, Content.stageContinuous.GetCurrentIndex());
         Assert.Equal("4", Text("Canvas/Hud/SafeArea/Score"));
+
+        GameMain.Instance.SetEnvironment(2);
+        Assert.Contains(Resources.Load<Material>("Material/Environment2/Gradient"),
+            Current(Content.stageContinuous).GetComponentsInChildren<MeshRenderer>().SelectMany(r => r.materials));
     }
 
     [Fact]

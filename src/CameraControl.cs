@@ -46,13 +46,13 @@ public class CameraControl : MonoBehaviour
         {
             case ScreenOrientation.Portrait:
             case ScreenOrientation.PortraitUpsideDown:
-                c_width  = 640f;
-                c_height = 1136f;
+                c_width  = Constant.FIX_WIDTH;
+                c_height = Constant.FIX_HEIGHT;
                 this.transform.position = INIT_POS_PORTRAIT;
                 break;
             default:
-                c_width  = 1136f;
-                c_height = 640f;
+                c_width  = Constant.FIX_HEIGHT;
+                c_height = Constant.FIX_WIDTH;
                 this.transform.position = INIT_POS_LANDSCAPE;
                 break;
         }

@@ -37,7 +37,7 @@ public class DebugUI : MonoBehaviour
 
     // Option index i-1 holds the text "i", so dropdown value equals level minus one. Show and
     // OnLevel rely on this mapping.
-    for (int i = 1; i <= 999; ++i) {
+    for (int i = Constant.MIN_LEVEL; i <= Constant.MAX_LEVEL; ++i) {
       m_LevelList.options.Add (new Dropdown.OptionData ("" + i));
     }
 
@@ -224,7 +224,7 @@ public class DebugUI : MonoBehaviour
     // Out-of-range values load nothing, but the cache is still cleared.
     int level = int.Parse(m_LevelList.options[m_LevelList.value].text);
 
-    if (1 <= level && level <= 999)
+    if (Constant.MIN_LEVEL <= level && level <= Constant.MAX_LEVEL)
     {
       UserDataUtil.SetCurrentLevel (level, true);
       SceneManager.LoadScene("GameMain");

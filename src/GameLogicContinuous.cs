@@ -78,9 +78,9 @@ public class GameLogicContinuous : GameLogicBase
 
     level = UserDataUtil.GetCurrentLevel();
     // Capped at 999 to match the debug level list. For example, a saved 1000 plays level 999.
-    if (level > 999)
+    if (level > Constant.MAX_LEVEL)
     {
-      level = 999;
+      level = Constant.MAX_LEVEL;
     }
 
     GameObject go = new GameObject("stage");

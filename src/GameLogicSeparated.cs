@@ -118,16 +118,16 @@ public class GameLogicSeparated : GameLogicBase
         {
             // Clamps before m_TempLevel is copied, so both values stay within 250 with the map and
             // 999 without.
-            if (m_Level > 250)
+            if (m_Level > Constant.MAX_LEVEL_MAP)
             {
-                m_Level = 250;
+                m_Level = Constant.MAX_LEVEL_MAP;
             }
         }
         else
         {
-            if (m_Level > 999)
+            if (m_Level > Constant.MAX_LEVEL)
             {
-                m_Level = 999;
+                m_Level = Constant.MAX_LEVEL;
             }
         }
 
@@ -148,13 +148,13 @@ public class GameLogicSeparated : GameLogicBase
         int environmentId = UserDataUtil.GetEnvironmentId();
         // Environment 1 takes its look from the level; any other id names its environment asset
         // directly, e.g. 3 gives "Environment3".
-        string pattern = environmentId == 1 ? StageBuilder.GetMaterialType(m_Level) : "Environment" + environmentId;
+        string pattern = environmentId == Constant.DEFAULT_ENVIRONMENT_ID ? StageBuilder.GetMaterialType(m_Level) : "Environment" + environmentId;
         GameObject stageObject = gameContent.stageBuilder.Build(m_Level, beginningShapeIndex, ABTest.IsOverviewOfLevelEnabled(), pattern, OnShapeChanged, OnLand);
 
         //探索パート生成
         gameContent.stage = stageObject.GetComponent<Stage>();
 
-        if (environmentId > 1)
+        if (environmentId > Constant.DEFAULT_ENVIRONMENT_ID)
         {
             gameContent.camaraControl.SetEnvironment(environmentId);
         }
@@ -444,13 +444,13 @@ public class GameLogicSeparated : GameLogicBase
                         // Next is offered only when the following level is already reached and
                         // within the cap, 250 here and 999 under Map2; e.g. replaying level 4 with
                         // current level 10 allows Next.
-                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= 250 ? 0 : 1;
+                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL_MAP ? 0 : 1;
                         gameContent.resultControl.Show(bCleared, true, nextBtnMode == 0, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
                     }
                     else if(ABTest.IsMap2Enabled())
                     {
                         int tempLvNext = m_TempLevel + 1;
-                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= 999 ? 0 : 1;
+                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL ? 0 : 1;
                         gameContent.resultControl.Show(bCleared, true, nextBtnMode == 0, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
                     }
                     else

@@ -197,14 +197,14 @@ public class GameMain : MonoBehaviour
     /// </summary>
     public void SetEnvironment(int environmentId)
     {
-        string pattern = environmentId == 1 ? StageBuilder.GetMaterialType(gameLogic.GetLevel()) : "Environment" + environmentId;
+        string pattern = environmentId == Constant.DEFAULT_ENVIRONMENT_ID ? StageBuilder.GetMaterialType(gameLogic.GetLevel()) : "Environment" + environmentId;
 
         SetDebugStageMaterial(pattern);
         gameContent.hud.SetProgressColor(pattern);
 
         //景色を変える
         //スカイボックスとライト
-        if(environmentId > 1)
+        if(environmentId > Constant.DEFAULT_ENVIRONMENT_ID)
         {
             gameContent.camaraControl.SetEnvironment(environmentId);
         }

@@ -16,12 +16,12 @@ public class LevelInfo
 
     public bool HasPrev()
     {
-        return level > 1;
+        return level > Constant.MIN_LEVEL;
     }
 
     public bool HasNext()
     {
-        return level < 999;
+        return level < Constant.MAX_LEVEL;
     }
 
     public void Increment()
@@ -30,9 +30,9 @@ public class LevelInfo
         // never run; the same holds for Decrement with level <= 1.
         if (HasNext() == false) return;
 
-        if (level >= 999)
+        if (level >= Constant.MAX_LEVEL)
         {
-            level = 1;
+            level = Constant.MIN_LEVEL;
             difficulty += 1;
         }
         else
@@ -45,9 +45,9 @@ public class LevelInfo
     {
         if (HasPrev() == false) return;
 
-        if (level <= 1)
+        if (level <= Constant.MIN_LEVEL)
         {
-            level = 999;
+            level = Constant.MAX_LEVEL;
             difficulty -= 1;
         }
         else

@@ -118,7 +118,7 @@ public class MapParallax : MonoBehaviour
         var currentLevel = UserDataUtil.GetCurrentLevel();
         // Only 250 grids exist, so the level is capped to keep the index below in range; a level
         // of 0 would index -1.
-        currentLevel = Mathf.Min(currentLevel, 250); // 暂时设定250关
+        currentLevel = Mathf.Min(currentLevel, Constant.MAX_LEVEL_MAP); // 暂时设定250关
         var scrollContentSize = scrollContent.sizeDelta;
         // Content ends 650 above the current level's marker, never taller than 12000.
         scrollContentSize.y = Mathf.Min(gridPositions[currentLevel - 1].y + 650, 12000);
@@ -170,7 +170,7 @@ public class MapParallax : MonoBehaviour
     {
         var normalGridObj = (GameObject)Resources.Load("Map/UI/Grid");
         var bossGridObj = (GameObject)Resources.Load("Map/UI/GridBoss");
-        for (int i = 0; i < 250; i++) // 暂时设定250关
+        for (int i = 0; i < Constant.MAX_LEVEL_MAP; i++) // 暂时设定250关
         {
             var level = i + 1;
             // Every fifth level (5, 10, 15…) uses the boss prefab.

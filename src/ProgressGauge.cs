@@ -36,11 +36,11 @@ public class ProgressGauge : MonoBehaviour
 		{
 			// The next-level label is left empty at the last level, which is 250 with the map and
 			// 999 without it.
-			m_NextLevel.text = level >= 250 ? string.Empty : string.Empty + (level + 1);
+			m_NextLevel.text = level >= Constant.MAX_LEVEL_MAP ? string.Empty : string.Empty + (level + 1);
 		}
 		else
 		{
-			m_NextLevel.text = level >= 999 ? string.Empty : string.Empty + (level + 1);
+			m_NextLevel.text = level >= Constant.MAX_LEVEL ? string.Empty : string.Empty + (level + 1);
 		}
 
 		// 色を変更.

@@ -37,12 +37,12 @@ public class UserDataUtil : MonoBehaviour
         public int lastAchievementAt;
         public int bestScore;
 
-		public UserLevelData[] user_level_data = new UserLevelData[999];
+		public UserLevelData[] user_level_data = new UserLevelData[Constant.MAX_LEVEL];
         public bool replay_enabled = true;
         public bool bgm_enabled = true;
         public bool se_enabled = true;
-        public int ball_num = 15;
-        public int[] unlocked_time_list = new int[999];
+        public int ball_num = Constant.INITIAL_BALL_NUM;
+        public int[] unlocked_time_list = new int[Constant.MAX_LEVEL];
         public UserLevelData first_user_level_data = new UserLevelData();
         public string language = string.Empty;
         public List<UserLevelDataV2> user_level_data_list_v2 = new List<UserLevelDataV2>();
@@ -391,7 +391,7 @@ public class UserDataUtil : MonoBehaviour
     }
     
     public static int GetEnvironmentId() {
-	    return 1;
+	    return Constant.DEFAULT_ENVIRONMENT_ID;
     }
 
     public static void SetEnvironmentId(int id) {

@@ -112,7 +112,7 @@ public class CameraControl : MonoBehaviour
 
         var pos = new List<Vector3>();
         int i = 0;
-        foreach(var sh in stage.GetShapes())
+        foreach(var shape in stage.GetShapes())
         {
             if(i == 0)
             {
@@ -121,11 +121,11 @@ public class CameraControl : MonoBehaviour
             else if(i == stage.GetShapeNum() - 1)
             {
                 // Points away from the end use 1.5 times the offset to pull the camera wider.
-                pos.Add(sh.GetGoalPosition() + m_Offset * 1.5f);
+                pos.Add(shape.GetGoalPosition() + m_Offset * 1.5f);
             }
             else
             {
-                pos.Add(sh.GetMidPosition() + m_Offset * 1.5f);
+                pos.Add(shape.GetMidPosition() + m_Offset * 1.5f);
             }
             i++;
         }

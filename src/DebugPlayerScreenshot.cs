@@ -57,10 +57,10 @@ public class DebugPlayerScreenshot : MonoBehaviour
       player1.SetActive (ballId < 200);
       player2.SetActive (ballId >= 200);
 
-      var obj = ballId >= 200 ? player2 : player1;
+      var player = ballId >= 200 ? player2 : player1;
       // For example, id 215 loads Resources/Player/Player215 onto every mesh of player2.
       var mat = (Material)Resources.Load (string.Format ("Player/Player{0}", ballId));
-      foreach (var mesh in obj.GetComponentsInChildren<MeshRenderer> ())
+      foreach (var mesh in player.GetComponentsInChildren<MeshRenderer> ())
       {
         mesh.material = mat;
       }

@@ -113,16 +113,16 @@ public class DebugUI : MonoBehaviour
 
   public void OnBgPatternChanged (int value)
   {
-    var value2 = m_BgPatternList.options[value].text;
-    GameMain.Instance.SetDebugSkybox (value2);
-    GameMain.Instance.SetDebugProgressColor (value2);
+    var pattern = m_BgPatternList.options[value].text;
+    GameMain.Instance.SetDebugSkybox (pattern);
+    GameMain.Instance.SetDebugProgressColor (pattern);
     m_BgPattern = value;
   }
 
   public void OnStagePatternChanged (int value)
   {
-    var value2 = m_StagePatternList.options[value].text;
-    GameMain.Instance.SetDebugStageMaterial(value2);
+    var pattern = m_StagePatternList.options[value].text;
+    GameMain.Instance.SetDebugStageMaterial(pattern);
     m_StagePattern = value;
   }
 

@@ -38,25 +38,25 @@ public class GameUtils : MonoBehaviour
         // next line throws.
         var container = clone.transform.Find("container").gameObject;
 
-        Material M1;
-        Material M2;
-        Material M3;
-        Material M4;
+        Material baseMaterial;
+        Material simpleMaterial;
+        Material objectMaterial;
+        Material flatMaterial;
 
         switch (levelInfo.difficulty)
         {
             case Difficulty.Hard:
-                M1 = Resources.Load("Material/Hard") as Material;
-                M2 = Resources.Load("Material/HardSimple") as Material;
-                M3 = Resources.Load("Material/HardObject") as Material;
-                M4 = Resources.Load("Material/HardFlat") as Material;
+                baseMaterial = Resources.Load("Material/Hard") as Material;
+                simpleMaterial = Resources.Load("Material/HardSimple") as Material;
+                objectMaterial = Resources.Load("Material/HardObject") as Material;
+                flatMaterial = Resources.Load("Material/HardFlat") as Material;
                 break;
 
             case Difficulty.Expert:
-                M1 = Resources.Load("Material/Expert") as Material;
-                M2 = Resources.Load("Material/ExpertSimple") as Material;
-                M3 = Resources.Load("Material/ExpertObject") as Material;
-                M4 = Resources.Load("Material/ExpertFlat") as Material;
+                baseMaterial = Resources.Load("Material/Expert") as Material;
+                simpleMaterial = Resources.Load("Material/ExpertSimple") as Material;
+                objectMaterial = Resources.Load("Material/ExpertObject") as Material;
+                flatMaterial = Resources.Load("Material/ExpertFlat") as Material;
                 // Only Expert stages are turned by -45 degrees around Y; the other difficulties
                 // keep the prefab's rotation.
                 container.transform.rotation = Quaternion.Euler(0, -45, 0);
@@ -64,36 +64,36 @@ public class GameUtils : MonoBehaviour
 
             case Difficulty.Normal:
             default:
-                M1 = Resources.Load("Material/Normal") as Material;
-                M2 = Resources.Load("Material/NormalSimple") as Material;
-                M3 = Resources.Load("Material/NormalObject") as Material;
-                M4 = Resources.Load("Material/NormalFlat") as Material;
+                baseMaterial = Resources.Load("Material/Normal") as Material;
+                simpleMaterial = Resources.Load("Material/NormalSimple") as Material;
+                objectMaterial = Resources.Load("Material/NormalObject") as Material;
+                flatMaterial = Resources.Load("Material/NormalFlat") as Material;
                 break;
         }
 
         // Prefabs are authored with the Normal materials, and each renderer's material name picks
         // which themed material replaces it.
-        foreach (MeshRenderer m in clone.GetComponentsInChildren<MeshRenderer>())
+        foreach (MeshRenderer meshRenderer in clone.GetComponentsInChildren<MeshRenderer>())
         {
             // Reading .material gives an instance copy whose name gains an " (Instance)" suffix,
             // which is why Contains is used instead of equality.
-            if (m.material.name.Contains("NormalSimple"))
+            if (meshRenderer.material.name.Contains("NormalSimple"))
             {
-                m.material = M2;
+                meshRenderer.material = simpleMaterial;
             }
-            else if (m.material.name.Contains("NormalObject"))
+            else if (meshRenderer.material.name.Contains("NormalObject"))
             {
-                m.material = M3;
+                meshRenderer.material = objectMaterial;
             }
-            else if (m.material.name.Contains("NormalFlat"))
+            else if (meshRenderer.material.name.Contains("NormalFlat"))
             {
-                m.material = M4;
+                meshRenderer.material = flatMaterial;
             }
             else
             {
                 // Every renderer that matches none of the three names gets the base material,
                 // whatever it had before.
-                m.material = M1;
+                meshRenderer.material = baseMaterial;
             }
         }
         return clone;

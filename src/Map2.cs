@@ -201,9 +201,9 @@ public class Map2 : MonoBehaviour
         mapImage.material = mapMat;
         mapImage.sprite = sprite;
 
-        var pos2 = mapRect.localPosition;
-        pos2.y = index * MAP_HEIGHT;
-        mapRect.localPosition = pos2;
+        var mapPos = mapRect.localPosition;
+        mapPos.y = index * MAP_HEIGHT;
+        mapRect.localPosition = mapPos;
         // Each new tile goes to the front of the sibling list, so later maps render behind earlier
         // ones.
         mapRect.SetAsFirstSibling();
@@ -214,7 +214,7 @@ public class Map2 : MonoBehaviour
         var count = 0;
         var currentLevel = UserDataUtil.GetCurrentLevel();
         // Children of the position prefab give the marker spots for the 10 levels on this map.
-        foreach (Transform posShape in posObj.transform)
+        foreach (Transform spot in posObj.transform)
         {
             var level = index * 10 + count + 1;
             // Levels beyond the current one get no marker; because levels only rise, every later
@@ -227,18 +227,18 @@ public class Map2 : MonoBehaviour
             {
                 continue;
             }
-            var posImage = posShape.GetComponent<RectTransform>();
+            var spotRect = spot.GetComponent<RectTransform>();
             // Every fifth spot on a map (levels ending in 5 or 0) is a boss grid.
             var grid = Instantiate(count % 5 == 4 ? gridBossObj : gridObj, gridView.transform);
             var instance = grid.GetComponent<Map2Grid>();
             instance.Setup(level, OnGridClick);
             var gridRect = grid.GetComponent<RectTransform>();
 
-            var pos3 = posImage.localPosition;
+            var gridPos = spotRect.localPosition;
             // Spot positions are relative to the map and are lifted by one extra map height to
             // line up with the backgrounds.
-            pos3.y += index * MAP_HEIGHT + MAP_HEIGHT;
-            gridRect.localPosition = pos3;
+            gridPos.y += index * MAP_HEIGHT + MAP_HEIGHT;
+            gridRect.localPosition = gridPos;
 
             count++;
         }

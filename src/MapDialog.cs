@@ -43,20 +43,20 @@ public class MapDialog :MonoBehaviour {
         // and a hidden dialog would find nothing to relabel.
         gameObject.SetActive(true);
 
-        Transform[] tTransform;
-        tTransform = this.GetComponentsInChildren<Transform>();
-        for (int i = 0; i < tTransform.Length; i++)
+        Transform[] children;
+        children = this.GetComponentsInChildren<Transform>();
+        for (int i = 0; i < children.Length; i++)
         {
-            print("提示="+ tTransform[i].name);
+            print("提示="+ children[i].name);
             // Labels are found by GameObject name, so renaming these children in the prefab stops
             // them being set.
-            if (tTransform[i].name == "Text")
+            if (children[i].name == "Text")
             {
-                tTransform[i].GetComponent<Text>().text = "开始";
+                children[i].GetComponent<Text>().text = "开始";
             }
-            if (tTransform[i].name == "LevelLabel")
+            if (children[i].name == "LevelLabel")
             {
-                tTransform[i].GetComponent<Text>().text = "关卡";
+                children[i].GetComponent<Text>().text = "关卡";
             }
         }
 

@@ -194,9 +194,9 @@ public class MapParallax : MonoBehaviour
         {
             if (prevGrid != null)
             {
-                var bd = Instantiate(borderObj, gridView.transform);
-                var rectTrans = bd.GetComponent<RectTransform>();
-                var image = bd.GetComponent<Image>();
+                var border = Instantiate(borderObj, gridView.transform);
+                var rectTrans = border.GetComponent<RectTransform>();
+                var image = border.GetComponent<Image>();
                 var prevPos = prevGrid.GetCenterPosition();
                 var currPos = grid.GetCenterPosition();
                 // The border sits at the midpoint and is rotated to the line between the two

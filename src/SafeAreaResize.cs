@@ -16,16 +16,16 @@ public class SafeAreaResize : MonoBehaviour
 		{
 			return;
 		}
-		Vector2 pos = safeArea.position;
+		Vector2 anchorMin = safeArea.position;
 		// Holds the top-right corner; both corners are then scaled to 0..1 anchors for the
 		// content.
-		Vector2 size = safeArea.position + safeArea.size;
-		pos.x = safeArea.position.x / Screen.width;
-		pos.y = safeArea.position.y / Screen.height;
-		size.x = size.x / Screen.width;
-		size.y = size.y / Screen.height;
-		safeAreaContent.anchorMin = pos;
-		safeAreaContent.anchorMax = size;
+		Vector2 anchorMax = safeArea.position + safeArea.size;
+		anchorMin.x = safeArea.position.x / Screen.width;
+		anchorMin.y = safeArea.position.y / Screen.height;
+		anchorMax.x = anchorMax.x / Screen.width;
+		anchorMax.y = anchorMax.y / Screen.height;
+		safeAreaContent.anchorMin = anchorMin;
+		safeAreaContent.anchorMax = anchorMax;
 		m_SafeArea = safeArea;
 	}
 }

@@ -115,13 +115,13 @@ public class StageBuilder : MonoBehaviour {
         int i = 0;
         foreach (var shape in info.shapeList) {
             var shapeObj = GenerateShape(shape.name, stageObj);
-            var ss = shapeObj.GetComponent<StageShape>();
+            var stageShape = shapeObj.GetComponent<StageShape>();
             // The goal shape is always the last shape in the level file.
             bool bGoalShape = (i + 1 == info.shapeList.Count);
             // A crystal already collected at this level and index is not placed again.
             int crystal = !UserDataUtil.HasGotCrystal(level, i) ? shape.crystal : 0;
-            ss.Setup(i, bGoalShape, materialType, shape.rotation, crystal);
-            shapes.Add(ss);
+            stageShape.Setup(i, bGoalShape, materialType, shape.rotation, crystal);
+            shapes.Add(stageShape);
 
             i++;
         }

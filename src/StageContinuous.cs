@@ -150,11 +150,11 @@ public class StageContinuous : MonoBehaviour
 
         StageBuilder.ShapeInfo? shapeInfo = null;
         int i = 0;
-        foreach (StageBuilder.ShapeInfo shapeInfoNullable in stageInfo.shapeList)
+        foreach (StageBuilder.ShapeInfo info in stageInfo.shapeList)
         {
             if (i == shapeIndex)
             {
-                shapeInfo = shapeInfoNullable;
+                shapeInfo = info;
                 break;
             }
             i++;

@@ -64,13 +64,13 @@ public class UnlockPopup : MonoBehaviour
 
         // Every child Transform is checked, not only Text components; any child named "Text" must
         // have a UI Text component, or GetComponent returns null.
-        var texts = gameObject.transform.GetComponentsInChildren<Transform>();
-        for (int i = 0; i < texts.Length; i++)
+        var children = gameObject.transform.GetComponentsInChildren<Transform>();
+        for (int i = 0; i < children.Length; i++)
         {
-            print("提示=" + texts[i].name);
-            if (texts[i].name == "Text")
+            print("提示=" + children[i].name);
+            if (children[i].name == "Text")
             {
-                texts[i].GetComponent<UnityEngine.UI.Text>().text = "皮肤解锁";
+                children[i].GetComponent<UnityEngine.UI.Text>().text = "皮肤解锁";
             }
         }
     }

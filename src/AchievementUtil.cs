@@ -123,13 +123,13 @@ public class AchievementUtil : MonoBehaviour
                 Debug.LogError("Invalid Achievement condition None.");
                 return 0f;
             case Constant.AchievementCondition.PickupXGems:
-                return Mathf.Clamp01((float)UserDataUtil.GetCrystalNum() / (float)achievementData.Value.param1);
+                return Mathf.Clamp01((float)UserDataUtil.GetCrystalNum() / achievementData.Value.param1);
             case Constant.AchievementCondition.PlayXGames:
-                return Mathf.Clamp01((float)UserDataUtil.GetPlayCount() / (float)achievementData.Value.param1);
+                return Mathf.Clamp01((float)UserDataUtil.GetPlayCount() / achievementData.Value.param1);
             case Constant.AchievementCondition.PlayXDays:
-                return Mathf.Clamp01((float)UserDataUtil.GetConsecutiveDays() / (float)achievementData.Value.param1);
+                return Mathf.Clamp01((float)UserDataUtil.GetConsecutiveDays() / achievementData.Value.param1);
             case Constant.AchievementCondition.Score:
-                return Mathf.Clamp01((float)UserDataUtil.GetBestScore() / (float)achievementData.Value.param1);
+                return Mathf.Clamp01((float)UserDataUtil.GetBestScore() / achievementData.Value.param1);
             default:
                 return 0f;
         }

@@ -338,7 +338,7 @@ public class GameLogicSeparated : GameLogicBase
 
                 DalmevanSauce.OnGameFinished(true, 0.0f);
 
-                System.Collections.Generic.Dictionary<string, object> param = new System.Collections.Generic.Dictionary<string, object>();
+                Dictionary<string, object> param = new Dictionary<string, object>();
                 // m_Level was already incremented, so subtracting 1 reports the level just
                 // completed.
                 param["level"] = m_Level - 1;
@@ -444,14 +444,14 @@ public class GameLogicSeparated : GameLogicBase
                         // Next is offered only when the following level is already reached and
                         // within the cap, 250 here and 999 under Map2; e.g. replaying level 4 with
                         // current level 10 allows Next.
-                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL_MAP ? 0 : 1;
-                        gameContent.resultControl.Show(bCleared, true, nextBtnMode == 0, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
+                        bool bNext = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL_MAP;
+                        gameContent.resultControl.Show(bCleared, true, bNext, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
                     }
                     else if(ABTest.IsMap2Enabled())
                     {
                         int tempLvNext = m_TempLevel + 1;
-                        int nextBtnMode = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL ? 0 : 1;
-                        gameContent.resultControl.Show(bCleared, true, nextBtnMode == 0, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
+                        bool bNext = tempLvNext <= UserDataUtil.GetCurrentLevel() && tempLvNext <= Constant.MAX_LEVEL;
+                        gameContent.resultControl.Show(bCleared, true, bNext, m_TempLevel, shapeIndex, shapeCount, gameContent.stage.GetMaterial(), tempScore, UserDataUtil.GetTempCrystalNum());
                     }
                     else
                     {

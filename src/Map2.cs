@@ -116,7 +116,7 @@ public class Map2 : MonoBehaviour
         var stage = (currentLevel - 1) / 10;
         // For level 35: stage 3, start = 511 / (3577 - 1136) ≈ 0.21, target = (255.5 + 1533) /
         // 2441 ≈ 0.73; both are clamped to 0..1.
-        var value = Mathf.Clamp01(((MAP_HEIGHT) + (stage - 3) * MAP_HEIGHT) / (i * MAP_HEIGHT + 1022 - Constant.FIX_HEIGHT));
+        var value = Mathf.Clamp01((MAP_HEIGHT + (stage - 3) * MAP_HEIGHT) / (i * MAP_HEIGHT + 1022 - Constant.FIX_HEIGHT));
         var toValue = Mathf.Clamp01((MAP_HEIGHT / 2 + stage * MAP_HEIGHT) / (i * MAP_HEIGHT + 1022 - Constant.FIX_HEIGHT));
         scrollRect.verticalNormalizedPosition = value; // モード変わる時は前回の値が残る
         DOTween.Sequence().AppendInterval(0.2f).Append(scrollRect.DOVerticalNormalizedPos(toValue, 2).SetEase(Ease.OutQuart));

@@ -43,8 +43,7 @@ public class MapDialog :MonoBehaviour {
         // and a hidden dialog would find nothing to relabel.
         gameObject.SetActive(true);
 
-        Transform[] children;
-        children = this.GetComponentsInChildren<Transform>();
+        Transform[] children = this.GetComponentsInChildren<Transform>();
         for (int i = 0; i < children.Length; i++)
         {
             print("提示="+ children[i].name);

@@ -30,10 +30,10 @@ public class UnlockPopup : MonoBehaviour
         switch (achievementData.rewardType)
         {
             case Constant.AchievementRewardType.Player:
-                m_Skin.sprite = Resources.Load<Sprite>(("UI/Ball/" + achievementData.itemId));
+                m_Skin.sprite = Resources.Load<Sprite>("UI/Ball/" + achievementData.itemId);
                 break;
             case Constant.AchievementRewardType.Environment:
-                m_Skin.sprite = Resources.Load<Sprite>(("UI/Environment/" + achievementData.itemId));
+                m_Skin.sprite = Resources.Load<Sprite>("UI/Environment/" + achievementData.itemId);
                 break;
         }
 
